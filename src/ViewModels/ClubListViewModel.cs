@@ -1,0 +1,72 @@
+using PetanqueCalendriers.Models;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace PetanqueCalendriers.ViewModels
+{
+    /// <summary>
+    /// The collection itself is the bound list of clubs; each load replaces its contents.
+    /// </summary>
+    public class ClubListViewModel : ObservableCollection<Club>
+    {
+        public ClubListViewModel()
+        {
+
+        }
+        public async Task LoadClubs(bool sortByClassement = false)
+        {
+            Clear();
+
+            List<Club> allClubs = await ClubsFactory.GetClubs(
+                "Petanque", Settings.Instance.Pays);
+            List<Club> allClubsSorted;
+
+            if(sortByClassement)
+            {
+                // Ties on points are broken by points per player, then by name.
+                allClubsSorted = new List<Club>(allClubs.OrderByDescending(club => club.NbPointsNumber).ThenByDescending(club => club.PointsParJoueurNumber).ThenBy(cl => cl.ClubNom).ToList());
+            }
+            else
+            {
+                allClubsSorted = new List<Club>(allClubs.OrderBy(clu => clu.Departement).ThenBy(cl => cl.ClubNom).ToList());
+            }
+            // Positions are strictly sequential here, so equal points still get different numbers.
+            int numClassement = 1;
+            foreach (Club club in allClubsSorted)
+            {
+                club.ClassementNational = numClassement.ToString();
+                Add(club);
+                numClassement++;
+            }
+        }
+
+
+
+        /// <summary>
+        /// Equal points share the position of the previous club, and the next distinct value skips
+        /// ahead, e.g. 10, 8, 8, 5 gives 1, 2, 2, 4. First() throws on an empty list.
+        /// </summary>
+        private static void CalculateRank(List<Club> allJoueurs)
+        {
+            int rank = 1;
+            Club prevClub = allJoueurs.First<Club>();
+            prevClub.ClassementNational = "1";
+            foreach (Club j in allJoueurs)
+            {
+                if (j.NbPointsNumber == prevClub.NbPointsNumber)
+                {
+                    j.ClassementNational = prevClub.ClassementNational;
+                }
+                else
+                {
+                    j.ClassementNational = rank.ToString();
+                }
+                rank++;
+                prevClub = j;
+            }
+        }
+    }
+}

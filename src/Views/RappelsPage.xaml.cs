@@ -1,0 +1,22 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace PetanqueCalendriers.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class RappelsPage : ContentPage
+    {
+        public Concours Concours { get; set; }
+        public MainPage MainPage { get; set; }
+        public RappelsPage(Concours concours)
+        {
+            InitializeComponent();
+            Concours = concours;
+            // The XAML binds StartTime, Subject and Rappels directly on the competition.
+            this.BindingContext = concours;
+            // Null when the app's root page is not a MainPage, such as a NavigationPage wrapping
+            // it, because "as" does not throw.
+            MainPage = Application.Current.MainPage as MainPage;
+        }
+    }
+}
