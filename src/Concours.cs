@@ -188,8 +188,11 @@ namespace PetanqueCalendriers
 
 
         public string Adresse { get; set; }
+        [JsonProperty]
         public string Détails { get; private set; }
+        [JsonProperty]
         public string Contacts { get; private set; }
+        [JsonProperty]
         public string Annulé { get; private set; }
 
 
@@ -263,6 +266,7 @@ namespace PetanqueCalendriers
         public string Partenaires { get; set; }
         public string Subject { get; set; }
 
+        [JsonProperty]
         public int IntId { get; private set; }
         public bool Interesse
         {

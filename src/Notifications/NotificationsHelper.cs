@@ -49,8 +49,8 @@ namespace PetanqueCalendriers.Notifications
         }
 
         /// <summary>
-        /// Only disabled reminders advance the counter here, so the cancelled ids are not the ones
-        /// assigned to enabled reminders when they were recorded.
+        /// Cancels every id the reminders may hold (IntId + 0 to the reminder count - 1), so an id
+        /// recorded for a reminder that is now disabled is cancelled too.
         /// </summary>
         public static void CancelConcoursNotifications(Concours concours)
         {
@@ -59,11 +59,8 @@ namespace PetanqueCalendriers.Notifications
                 int i = 0;
                 foreach (Rappel r in concours.Rappels)
                 {
-                    if (!r.Enabled)
-                    {
-                        NotificationCenter.Current.Cancel(concours.IntId + i);
-                        i++;
-                    }
+                    NotificationCenter.Current.Cancel(concours.IntId + i);
+                    i++;
                 }
             }
             
