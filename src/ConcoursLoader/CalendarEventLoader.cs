@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Syncfusion.SfCalendar.XForms;
 using PetanqueCalendriers.Models;
 using Xamarin.Forms;
-using PetanqueCalendriers.Views.MainPage;
+using static PetanqueCalendriers.Views.MainPage;
 
 namespace PetanqueCalendriers.ConcoursLoader
 {

@@ -26,7 +26,7 @@ namespace PetanqueCalendriers.Geslico
             try
             {
 
-                var html = await ResultatsConcoursListApi.GetHtmlResult("https://www.geslico-petanque.fr/public/competition/" + id + "/view", false);
+                var html = await ResultatsConcoursListApi.GetHtmlResult(PetanqueCalendriers.Models.SheetsApi.ApiKey.ResultatsBase + "/public/competition/" + id + "/view", false);
                 // The detail values are read by position among paragraphs with this exact class,
                 // so order on the page decides each field.
                 List<HtmlNode> htmlNodesDetails = GetTableDetailHtmlNode(html);
@@ -87,7 +87,7 @@ namespace PetanqueCalendriers.Geslico
 
         private static async Task LoadResultats(string id, ConcoursResultat concoursResultat)
         {
-            var html = await ResultatsConcoursListApi.GetHtmlResult("https://www.geslico-petanque.fr/public/competition/" + id + "/results", true);
+            var html = await ResultatsConcoursListApi.GetHtmlResult(PetanqueCalendriers.Models.SheetsApi.ApiKey.ResultatsBase + "/public/competition/" + id + "/results", true);
             List<NiveauResultat> resultatsTotal = GetNiveauxFromHtml(html);
 
             concoursResultat.ResultatsParNiveau = resultatsTotal;

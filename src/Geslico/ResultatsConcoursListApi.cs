@@ -249,7 +249,7 @@ namespace PetanqueCalendriers.Geslico
                 departement = "0" + departement;
             }
 
-            return "https://www.geslico-petanque.fr/public/list_comp/search?appbundle_competition_public_search[dateFrom]=" + date + "&appbundle_competition_public_search[dateTo]=" + date + "&appbundle_competition_public_search[number]=&appbundle_competition_public_search[club]=&appbundle_competition_public_search[commite]=" + departement + "&appbundle_competition_public_search[season]=" + saison;
+            return PetanqueCalendriers.Models.SheetsApi.ApiKey.ResultatsBase + "/public/list_comp/search?appbundle_competition_public_search[dateFrom]=" + date + "&appbundle_competition_public_search[dateTo]=" + date + "&appbundle_competition_public_search[number]=&appbundle_competition_public_search[club]=&appbundle_competition_public_search[commite]=" + departement + "&appbundle_competition_public_search[season]=" + saison;
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using Newtonsoft.Json.Linq;
 using PetanqueCalendriers.Models.SheetsApi;
-using Resx;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;

@@ -1,4 +1,3 @@
-using ConcoursLoader;
 using PetanqueCalendriers.ConcoursLoader;
 using PetanqueCalendriers.Models;
 using System;

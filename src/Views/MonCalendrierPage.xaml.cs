@@ -143,7 +143,7 @@ namespace PetanqueCalendriers.Views
                         Title = "Chargement en cours...";
 
                         calendar = await CalendarEventLoader.GetCalendarEventCollection(SetTitle,
-                            needToReload: NeedToReload);
+                            reload: NeedToReload);
                         // Reset after one use so a forced reload happens once per request.
                         NeedToReload = false;
                         // Grouping is added but never removed, so a page that once had several
@@ -156,7 +156,7 @@ namespace PetanqueCalendriers.Views
                         AnalyticsHelper.SendEventAnalytics("Chargement_MonCalendrier_nationaux");
 
                         calendar = await CalendarEventLoader.GetCalendarEventCollection(new List<string> { "Nationaux" }, SetTitle,
-                            forceLoad: true);
+                            national: true);
                     }
 
                     // Runs after the fields above are set, so AttachNewCalendar sees a non-null

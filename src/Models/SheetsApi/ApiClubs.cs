@@ -54,7 +54,7 @@ namespace PetanqueCalendriers.Models.SheetsApi
         }
         private static async Task<List<ClubObject>> GetClubsObjects(string key, string endPath)
         {
-            var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"https://api.petanquecalendriers.example/prod/calendriers.private/{endPath}");
+            var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"{ApiKey.ApiBase}/prod/calendriers.private/{endPath}");
             requestMessage.Headers.Add("x-api-key", key);
 
             var clubsObjects = new List<ClubObject>();
@@ -75,7 +75,7 @@ namespace PetanqueCalendriers.Models.SheetsApi
         }
         private static async Task<List<ClubClassementObject>> GetClubsClassementsObjects(string key, string endPath)
         {
-            var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"https://api.petanquecalendriers.example/prod/calendriers.private/{endPath}");
+            var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"{ApiKey.ApiBase}/prod/calendriers.private/{endPath}");
             requestMessage.Headers.Add("x-api-key", key);
 
             var clubsClassementsObjects = new List<ClubClassementObject>();

@@ -15,7 +15,7 @@ namespace PetanqueCalendriers.Models.SheetsApi
         public static async Task<List<ConcoursObject>> Get(string pays, string departement)
         {
             pays = await ApiPays.GetFolder(pays);
-            var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"https://api.petanquecalendriers.example/prod/calendriers.private/{pays}%2F{departement}.json");
+            var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"{ApiKey.ApiBase}/prod/calendriers.private/{pays}%2F{departement}.json");
             requestMessage.Headers.Add("x-api-key", ApiKey.GetApiKey());
             var client = new HttpClient();
             var response = await client.SendAsync(requestMessage);

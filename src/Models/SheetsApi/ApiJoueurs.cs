@@ -18,7 +18,7 @@ namespace PetanqueCalendriers.Models.SheetsApi
             pays = await ApiPays.GetFolder(pays);
             var endPath = $"{pays}%2FJoueurs%2F{departement}.json";
 
-			var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"https://api.petanquecalendriers.example/prod/calendriers.private/{endPath}");
+			var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"{ApiKey.ApiBase}/prod/calendriers.private/{endPath}");
             string key = ApiKey.GetApiKey();
             requestMessage.Headers.Add("x-api-key", key);
             var client = new HttpClient();

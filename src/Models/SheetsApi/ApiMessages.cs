@@ -10,7 +10,7 @@ namespace PetanqueCalendriers.Models.SheetsApi
 {
     public class ApiMessages
     {
-        private const string _requestUri = "https://api.petanquecalendriers.example/prod/comments";
+        private static string _requestUri => ApiKey.ApiBase + "/prod/comments";
         public class MessageObject
         {
             public string commentId { get; set; }
@@ -29,7 +29,7 @@ namespace PetanqueCalendriers.Models.SheetsApi
             var messageObjects = new List<MessageObject>();
             try
             {
-                var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"https://api.petanquecalendriers.example/prod/comments/{key}");
+                var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"{ApiKey.ApiBase}/prod/comments/{key}");
                 requestMessage.Headers.Add("x-api-key", ApiKey.GetApiKey());
                 var client = new HttpClient();
                 var response = await client.SendAsync(requestMessage);

@@ -19,7 +19,7 @@ namespace PetanqueCalendriers.Models.SheetsApi
         {
             if (_pays == null)
             {
-                var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"https://api.petanquecalendriers.example/prod/calendriers.private/pays.json");
+                var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"{ApiKey.ApiBase}/prod/calendriers.private/pays.json");
                 requestMessage.Headers.Add("x-api-key", ApiKey.GetApiKey());
                 var client = new HttpClient();
                 var response = await client.SendAsync(requestMessage);

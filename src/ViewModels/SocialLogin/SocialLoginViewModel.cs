@@ -128,7 +128,7 @@ namespace PetanqueCalendriers.ViewModels.SocialLogin
         /// </summary>
         static async Task<string> GetUserPoolToken(string authorizationCode)
         {
-            string cognitoIDPEndpoint = "https://calendriers-auth.example/oauth2/token";
+            string cognitoIDPEndpoint = PetanqueCalendriers.Models.SheetsApi.ApiKey.AuthBase + "/oauth2/token";
             List<KeyValuePair<string, string>> value = new List<KeyValuePair<string, string>>();
             value.Add(new KeyValuePair<string, string>("code", authorizationCode));
             value.Add(new KeyValuePair<string, string>("grant_type", "authorization_code"));
@@ -167,7 +167,7 @@ namespace PetanqueCalendriers.ViewModels.SocialLogin
                 _isAuthorizingCode = true;
                 WebAuthenticatorResult result;
 
-                string url = $"https://calendriers-auth.example/login?" +
+                string url = $"{PetanqueCalendriers.Models.SheetsApi.ApiKey.AuthBase}/login?" +
                     $"response_type=code&client_id={_clientId}&redirect_uri=petanquecalendriers://";
                 var authUrl = new Uri(url);
                 var callbackUrl = new Uri("petanquecalendriers://");

@@ -4,6 +4,11 @@ namespace PetanqueCalendriers.Views.CustomListAgendaView
 {
     public class EditorGrows : Editor
     {
+        public EditorGrows()
+        {
+            TextChanged += EditorGrows_TextChanged;
+        }
+
         /// <summary>
         /// On Android the editor does not resize by itself as text grows, so its measure is
         /// invalidated on each change.
