@@ -6,10 +6,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using Syncfusion.SfCalendar.XForms;
-using Syncfusion.SfListView.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Syncfusion.DataSource.Portable;
 using Xamarin.Essentials;
 
 namespace PetanqueCalendriers.Views
