@@ -1,4 +1,5 @@
 using PetanqueCalendriers.ViewModels;
+using PetanqueCalendriers.Models.SheetsApi;
 using PetanqueCalendriers.Services;
 using PetanqueCalendriers.ViewModels.SocialLogin;
 using System;
@@ -15,6 +16,8 @@ namespace PetanqueCalendriers.ViewModels
     public class ForumViewModel : BaseViewModel
     {
         private ObservableCollection<object> _messages;
+        private readonly MainViewModel _mainViewModel;
+        private readonly string _authUser;
 
         /// <summary>
         /// CurrentUser must already be set, or reading its names throws.
@@ -26,8 +29,9 @@ namespace PetanqueCalendriers.ViewModels
             Key = key;
             Messages = new ObservableCollection<object>();
 
+            _mainViewModel = mainViewModel;
             UserProfile userP = mainViewModel.SocialLoginViewModel.CurrentUser;
-            string authUser = userP.Prenom + ' ' + userP.Nom;
+            _authUser = userP.Prenom + ' ' + userP.Nom;
 
             SendMessageCommand = new Command(async (param) => await SendMessage(param));
             LoadMoreCommand = new Command(async () => await LoadMore());
@@ -35,6 +39,12 @@ namespace PetanqueCalendriers.ViewModels
 
         private async Task SendMessage(object param)
         {
+            var message = param as string;
+            if (string.IsNullOrEmpty(message))
+                return;
+
+            await ApiMessages.Post(_authUser, message, _mainViewModel.SocialLoginViewModel.CurrentUser.PictureLink, DateTime.Now, KeyForDB);
+            await LoadMessages();
         }
 
         public ICommand SendMessageCommand { get; set; }
@@ -85,6 +95,10 @@ namespace PetanqueCalendriers.ViewModels
 
         public async Task LoadMessages()
         {
+            var messages = await ApiMessages.Get(KeyForDB);
+            Messages.Clear();
+            foreach (var message in messages)
+                Messages.Add(message);
         }
     }
 }

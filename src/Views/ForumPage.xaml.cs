@@ -64,6 +64,7 @@ namespace PetanqueCalendriers.Views
                     // Soustitre bind to a filled model; any failure is swallowed and the binding
                     // is left unchanged.
                     BindingContext = ForumViewModel;
+                    Title = "Forum";
                     ForumViewModel.IsBusy = false;
                     await Task.Delay(500);
                 }
