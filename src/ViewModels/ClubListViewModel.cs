@@ -33,11 +33,15 @@ namespace PetanqueCalendriers.ViewModels
             {
                 allClubsSorted = new List<Club>(allClubs.OrderBy(clu => clu.Departement).ThenBy(cl => cl.ClubNom).ToList());
             }
-            // Positions are strictly sequential here, so equal points still get different numbers.
+            // Positions are strictly sequential here, so equal points still get different numbers;
+            // the directory order (by département) keeps the national ranking the clubs came with.
             int numClassement = 1;
             foreach (Club club in allClubsSorted)
             {
-                club.ClassementNational = numClassement.ToString();
+                if (sortByClassement)
+                {
+                    club.ClassementNational = numClassement.ToString();
+                }
                 Add(club);
                 numClassement++;
             }

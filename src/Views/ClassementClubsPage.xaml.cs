@@ -46,8 +46,10 @@ namespace PetanqueCalendriers.Views
                 {
                     Title = "Chargement en cours...";
 
-                    await MainPage.MainViewModel.AllClubs.LoadClubs(true);
-                    _allClubs = MainPage.MainViewModel.AllClubs;
+                    // A list of its own: the directory reorders the shared AllClubs by département.
+                    var clubs = new ClubListViewModel();
+                    await clubs.LoadClubs(true);
+                    _allClubs = clubs;
 
                     ListView.ItemsSource = _allClubs;
 

@@ -164,9 +164,9 @@ namespace PetanqueCalendriers.Views
                 if (_allJoueurs != null)
                 {
                     ListView.ItemsSource = _allJoueurs;
-                    // The title total covers every loaded player. After filtering, the search
-                    // handler recomputes it on the shown items only.
-                    var sumpoints = _allJoueurs.Sum(j => j.PointsAsInt);
+                    // The title total covers the shown players, so a search still applied when
+                    // coming back from a player keeps its total.
+                    var sumpoints = ListView.DataSource.Items.Sum(j => (j as Models.Joueur).PointsAsInt);
                     InitTitle(sumpoints);
                 }
             }
