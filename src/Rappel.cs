@@ -38,7 +38,8 @@ namespace PetanqueCalendriers
             }
             set
             {
-                _date = value;
+                // Keeps the reminder's hour: a DatePicker gives the new day at midnight.
+                _date = value.Date + _hour;
                 if (this.Concours != null)
                 {
                     NotificationsHelper.RecordConcoursNotifications(this.Concours);

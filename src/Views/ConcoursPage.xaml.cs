@@ -166,5 +166,12 @@ namespace PetanqueCalendriers.Views
         {
             await Browser.OpenAsync("https://www.facebook.com/sponsor.boules.example?locale=fr_FR", BrowserLaunchMode.SystemPreferred);
         }
+
+        private async void Button_Forum_Clicked(object sender, EventArgs e)
+        {
+            var titre = Concours.ClubAvecDepartement;
+            var soustitre = Concours.Subject + " - " + Concours.DateLongFrench;
+            await Navigation.PushAsync(new ForumPage(MainPage.MainViewModel, titre, soustitre, Concours.Key));
+        }
     }
 }

@@ -127,10 +127,10 @@ namespace PetanqueCalendriers.Views
                 CalendarEventCollection calendar = null;
 
                 // Reloads only when the department list or country has changed since the last
-                // appearance, so coming back from ConcoursPage keeps the loaded calendar and the
-                // selection.
+                // appearance, or when ConcoursPage asked for it, so coming back from an unchanged
+                // competition keeps the loaded calendar and the selection.
                 if (_departementsAvecLimitrophes != Settings.Instance.DepartmentsListAsOneString
-                    || _pays != Settings.Instance.Pays)
+                    || _pays != Settings.Instance.Pays || NeedToReload)
                 {
                     _departementsAvecLimitrophes = Settings.Instance.DepartmentsListAsOneString;
                     _pays = Settings.Instance.Pays;
@@ -206,8 +206,17 @@ namespace PetanqueCalendriers.Views
         }
 
 
+        /// <summary>
+        /// Folds the calendar away so the list fills the page, or unfolds it again.
+        /// </summary>
         private void Item_Clicked(object sender, EventArgs e)
         {
+            Calendar.IsVisible = !Calendar.IsVisible;
+            calendarAndList.RowDefinitions[0].Height = Calendar.IsVisible ? GridLength.Star : new GridLength(0);
+            if (Device.RuntimePlatform == "Android")
+            {
+                toolBarUpDown.IconImageSource = ImageSource.FromFile(Calendar.IsVisible ? "collapseUp.png" : "collapseDown.png");
+            }
         }
 
         private void ListView_ItemTapped_1(object sender, Syncfusion.ListView.XForms.ItemTappedEventArgs e)
@@ -230,7 +239,7 @@ namespace PetanqueCalendriers.Views
             _currentMonthAndYear = MonthToFrenchCourtConverter.GetLongFrenchMonth(month).ToString().ToUpper() +
                 " " + e.CurrentValue.Year.ToString();
 
-            Title = _currentMonthAndYear;
+            Title = (_mode == "nationaux" ? "Nationaux " : "") + _currentMonthAndYear;
 
             // With one department its code is appended, e.g. "… - 13"; a null list appends " - "
             // alone.

@@ -12,6 +12,12 @@ namespace PetanqueCalendriers.Views
         {
             InitializeComponent();
             Concours = concours;
+            // A competition read back from Settings (a favourite) has reminders without their
+            // link, which they need to schedule notifications.
+            foreach (var r in concours.Rappels)
+            {
+                r.Concours = concours;
+            }
             // The XAML binds StartTime, Subject and Rappels directly on the competition.
             this.BindingContext = concours;
             // Null when the app's root page is not a MainPage, such as a NavigationPage wrapping

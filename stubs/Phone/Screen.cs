@@ -235,7 +235,7 @@ namespace Phone
                 }
             }
             Walk((page as ContentPage)?.Content);
-            Console.WriteLine("===== " + (page == null ? "(aucune page)" : Text(title ?? page.Title)) + " =====");
+            Console.WriteLine("===== " + (page == null && title == null ? "(aucune page)" : Text(title ?? page.Title)) + " =====");
             _lines.ForEach(Console.WriteLine);
             if (_dialogs.Count > 0 && _dialogs[0] is AlertArguments alert)
             {
