@@ -171,8 +171,9 @@ namespace PetanqueCalendriers.Models
                 }
                 else
                 {
-                    // Custom mode without any custom text leaves an empty selection.
+                    // Custom mode without any custom text leaves an empty selection, shown empty.
                     SelectedDepartmentsList = new List<string>();
+                    DepartmentsListAsOneString = "";
                 }
             }
             catch

@@ -141,6 +141,9 @@ namespace PetanqueCalendriers.Views
                 await Settings.Instance.LoadAutorizedDepartments();
                 InitComboboxDepartements();
                 InitLabelsTextForDepartements();
+                // As at opening, expert mode exists only for France.
+                stackExpert.IsVisible = selected == "France - Pétanque";
+                if (!stackExpert.IsVisible) switchCustom.IsToggled = false;
                 DisplaySelectedDepartments();
                 
             }

@@ -118,7 +118,10 @@ namespace Phone
 
         static object Field(object target, string name) => target.GetType().GetField(name, All).GetValue(target);
 
-        /// <summary>Whether a Task.Delay (the app's waits, its timers) ends within a second: the runtime's timer queues say.</summary>
+        /// <summary>
+        /// Whether a Task.Delay (the app's waits, its timers) ends within a second: the runtime's timer queues say.
+        /// A host's own wait for a process (a test host polls its parent every 100 ms) is not the app's.
+        /// </summary>
         static bool DelaySoon()
         {
             foreach (var queue in (Array)TimerQueueType.GetProperty("Instances", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
@@ -129,7 +132,9 @@ namespace Phone
                     {
                         for (var timer = Field(queue, list); timer != null; timer = Field(timer, "_next"))
                         {
-                            if (Field(timer, "_state")?.GetType().FullName.StartsWith("System.Threading.Tasks.Task+DelayPromise") == true
+                            var state = Field(timer, "_state");
+                            if (state?.GetType().FullName.StartsWith("System.Threading.Tasks.Task+DelayPromise") == true
+                                && typeof(Task).GetField("m_continuationObject", All).GetValue(state)?.GetType().FullName.Contains("ProcessWaitState") != true
                                 && (long)Field(timer, "_startTicks") + (uint)Field(timer, "_dueTime") - Environment.TickCount64 <= 1000)
                             {
                                 return true;
