@@ -46,6 +46,9 @@ namespace PetanqueCalendriers.Tests
         public static string Departement13() =>
             Properties(("pays", "France - Pétanque"), ("mainDepartment", "13"), ("withLimitrophes", false), ("customDepartmentsMode", false));
 
+        static readonly string FakeTime = Directory.GetDirectories("/usr/lib").Select(d => Path.Combine(d, "faketime", "libfaketime.so.1")).FirstOrDefault(File.Exists)
+            ?? throw new FileNotFoundException("libfaketime manque : apt-get install faketime");
+
         /// <summary>
         /// Starts the phone (Phone.dll, built beside the tests; or `dotnet run` as the README does),
         /// types the commands, and returns everything it printed. The phone exits at end of input.
@@ -80,6 +83,11 @@ namespace PetanqueCalendriers.Tests
             info.ArgumentList.Add(propertiesFile);
             // The phone starts its own server replacement when this is unset.
             info.Environment.Remove("PETANQUE_SERVER");
+            // The phone's clock starts on 14 December 2026 (libfaketime), the day the tests read
+            // the data from: some competitions past, with results, some to come.
+            info.Environment["LD_PRELOAD"] = FakeTime;
+            info.Environment["FAKETIME"] = "@2026-12-14 10:00:00";
+            info.Environment["FAKETIME_DONT_FAKE_MONOTONIC"] = "1";
 
             using var process = Process.Start(info);
             var error = process.StandardError.ReadToEndAsync();
