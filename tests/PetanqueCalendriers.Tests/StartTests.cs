@@ -15,17 +15,12 @@ namespace PetanqueCalendriers.Tests
         {
             var properties = PhoneRun.Properties();
 
-            var first = PhoneRun.RunAsReadme(properties, "menu");
-            Assert.Contains("Départements selectionnés :", first);
-            Assert.Contains("{France - Pétanque | Maroc}", first);
-            var menu = PhoneRun.LastScreen(first);
-            var calculette = PhoneRun.Number(menu, "Calculatrice Points de catégorisation");
-
-            var output = PhoneRun.Run(properties, "menu", "tap " + calculette, "type 1 100", "show");
-            var page = PhoneRun.LastScreen(output);
-            var alert = PhoneRun.LastScreen(PhoneRun.Run(properties, "menu", "tap " + calculette, "type 1 100",
-                "tap " + PhoneRun.Number(page, "bouton")));
-            Assert.Contains("ALERTE: Points / Cela fait un concours A à 100 joueurs. / Le vainqueur gagne 4 points.", alert);
+            var first = PhoneRun.RunAsReadme(properties, "menu", "tap 19", "type 1 100", "tap 7");
+            var screens = first.Split("\n> ");
+            Assert.Contains("Départements selectionnés :", screens[0]);
+            Assert.Contains("{France - Pétanque | Maroc}", screens[0]);
+            Assert.Contains("[19] ligne: Calculatrice Points de catégorisation", screens[1]);
+            Assert.Contains("ALERTE: Points / Cela fait un concours A à 100 joueurs. / Le vainqueur gagne 4 points.", PhoneRun.LastScreen(first));
 
             Assert.True(File.Exists(properties));
             Assert.Contains("mainDepartment", File.ReadAllText(properties));
