@@ -366,7 +366,7 @@ namespace PetanqueCalendriers
         {
             get
             {
-                return !string.IsNullOrEmpty(Partenaires) || !string.IsNullOrEmpty(Notes) || Participe || Interesse;
+                return !string.IsNullOrEmpty(Partenaires) || !string.IsNullOrEmpty(Notes) || Participe || Interesse || HasRappel;
             }
         }
 

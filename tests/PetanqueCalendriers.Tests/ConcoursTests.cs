@@ -64,45 +64,49 @@ namespace PetanqueCalendriers.Tests
         }
 
         /// <summary>
-        /// The page's flags, reminders, notes, sponsor and badge; the calendar reloads on return.
-        /// After a restart the favourite keeps its details, data, reminder and notification id.
+        /// The page's flags, reminders, sponsor and badge; the calendar reloads on return. After a
+        /// restart the favourite whose only data is its reminders keeps them and their notification
+        /// id; partners, notes and flags typed then are read back at the next start.
         /// </summary>
         [Fact]
         public void Concours_RappelsPuisFavoriApresRedemarrage()
         {
             var properties = PhoneRun.Departement13();
-            var s = Steps(properties, "tap 6", "tap 8", "tap 1", "tap 2", "tap 3", "tap 3", "tap 4", "toggle 2", "toggle 6",
-                "pick 8 21:30", "pick 7 17/12/2026", "toggle 10", "toggle 14", "toggle 2", "back", "type 5 Marcel",
-                "type 6 Apporter les boules", "tap 8", "tap 7", "back", "back");
+            var s = Steps(properties, "tap 6", "tap 8", "tap 1", "tap 4", "toggle 2", "toggle 6", "back", "tap 2", "tap 3",
+                "tap 3", "tap 2", "tap 4", "pick 8 21:30", "pick 7 17/12/2026", "toggle 10", "toggle 14", "toggle 2", "back",
+                "tap 8", "tap 7", "back", "back");
             Assert.Contains("map: Place des Platanes, 13300 Salon-de-Provence, France", s[3]);
-            Assert.Contains("[2] bouton «Je ne suis plus intéressé»", s[4]);
-            Assert.Contains("[3] bouton «Je ne participe plus»", s[5]);
-            Assert.Contains("[3] bouton «Je participe»", s[6]);
-            var id = int.Parse(Regex.Match(s[8], @"programmée #(\d+) le 19/12/2026 13:00").Groups[1].Value);
-            Assert.Contains("programmée #" + (id + 1) + " le 18/12/2026 20:00", s[9]);
-            Assert.Contains("programmée #" + (id + 1) + " le 18/12/2026 21:30", s[10]);
-            Assert.Contains("programmée #" + (id + 1) + " le 17/12/2026 21:30", s[11]);
-            Assert.Contains("programmée #" + (id + 3) + " le 12/12/2026 20:00", s[13]);
+            var id = int.Parse(Regex.Match(s[5], @"programmée #(\d+) le 19/12/2026 13:00").Groups[1].Value);
+            Assert.Contains("programmée #" + (id + 1) + " le 18/12/2026 20:00", s[6]);
+            Assert.Contains("[2] bouton «Je ne suis plus intéressé»", s[8]);
+            Assert.Contains("[3] bouton «Je ne participe plus»", s[9]);
+            Assert.Contains("[2] bouton «Je suis intéressé»\n[3] bouton «Je participe»\n[4] bouton «Modifier les rappels»", s[11]);
+            Assert.Contains("programmée #" + (id + 1) + " le 18/12/2026 21:30", s[13]);
+            Assert.Contains("programmée #" + (id + 1) + " le 17/12/2026 21:30", s[14]);
+            Assert.Contains("programmée #" + (id + 3) + " le 12/12/2026 20:00", s[16]);
             // Four enabled, then the first disabled: the last id they held is cancelled, the
             // three left take the first three.
-            Assert.Contains("annulée #" + (id + 3), s[14]);
-            Assert.Contains("programmée #" + id + " le 17/12/2026 21:30", s[14]);
-            Assert.Contains("programmée #" + (id + 2) + " le 12/12/2026 20:00", s[14]);
-            Assert.DoesNotContain("programmée #" + (id + 3), s[14]);
-            Assert.Contains("[4] bouton «Modifier les rappels»", s[15]);
-            Assert.Contains("browser: https://www.facebook.com/sponsor.boules.example?locale=fr_FR", s[18]);
-            Assert.Contains("===== Supprimer pubs / Membre =====", s[19]);
-            Assert.Contains("analytics: Chargement_MonCalendrier_departements\n", s[21]);
+            Assert.Contains("annulée #" + (id + 3), s[17]);
+            Assert.Contains("programmée #" + id + " le 17/12/2026 21:30", s[17]);
+            Assert.Contains("programmée #" + (id + 2) + " le 12/12/2026 20:00", s[17]);
+            Assert.DoesNotContain("programmée #" + (id + 3), s[17]);
+            Assert.Contains("browser: https://www.facebook.com/sponsor.boules.example?locale=fr_FR", s[19]);
+            Assert.Contains("===== Supprimer pubs / Membre =====", s[20]);
+            Assert.Contains("analytics: Chargement_MonCalendrier_departements\n", s[22]);
 
-            var f = Steps(properties, "menu", "tap 14", "type 1 zzz", "type 1 platanes", "tap 3", "tap 4");
+            var f = Steps(properties, "menu", "tap 14", "type 1 zzz", "type 1 platanes", "tap 3", "tap 4", "back", "tap 2",
+                "type 5 Marcel", "type 6 Apporter les boules");
             const string ligne = "[3] ligne: 14:00 | samedi 19 décembre 2026 | Concours Officiel - Doublette | Amicale Bouliste Salonaise | 13";
             Assert.Contains(ligne, f[2]);
             Assert.Equal(0, Lignes(f[3]));
-            Assert.Contains("15 € par équipe + 50 % des mises.\n[2] bouton «Je ne suis plus intéressé»\n[3] bouton «Je participe»\n[4] bouton «Modifier les rappels»", f[5]);
-            Assert.Contains("[5] éditeur «Marcel»\nNotes :\n[6] éditeur «Apporter les boules»", f[5]);
+            Assert.Contains("15 € par équipe + 50 % des mises.\n[2] bouton «Je suis intéressé»\n[3] bouton «Je participe»\n[4] bouton «Modifier les rappels»", f[5]);
             Assert.Contains("[2] interrupteur non", f[6]);
             Assert.Contains("[6] interrupteur oui\n  [7] date 17/12/2026\n  [8] heure 21:30", f[6]);
             Assert.Contains("programmée #" + id + " le 17/12/2026 21:30", f[6]);
+
+            var g = Steps(properties, "menu", "tap 14", "type 1 platanes", "tap 3");
+            Assert.Contains("[2] bouton «Je ne suis plus intéressé»\n[3] bouton «Je participe»\n[4] bouton «Modifier les rappels»", g[4]);
+            Assert.Contains("[5] éditeur «Marcel»\nNotes :\n[6] éditeur «Apporter les boules»", g[4]);
         }
 
         /// <summary>A past competition shows its results as tabs with each level's players; one without results says so.</summary>
