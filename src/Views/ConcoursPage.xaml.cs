@@ -41,9 +41,6 @@ namespace PetanqueCalendriers.Views
         {
             base.OnAppearing();
 
-            // Back from RappelsPage, the reminders just changed are saved with the competition.
-            PetanqueCalendriers.Models.Settings.Instance.SaveConcours(Concours);
-
             AnalyticsHelper.SendEventAnalytics("Affichage_ConcoursDetailsPage");
         }
 
@@ -137,7 +134,7 @@ namespace PetanqueCalendriers.Views
 
         /// <summary>
         /// Both reminder buttons open the same page; the save runs right after the push starts, and
-        /// OnAppearing saves again once the reminders are edited.
+        /// RappelsPage saves again once the reminders are edited.
         /// </summary>
         private void ButtonNotification_Clicked(object sender, EventArgs e)
         {

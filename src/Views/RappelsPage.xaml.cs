@@ -24,5 +24,13 @@ namespace PetanqueCalendriers.Views
             // it, because "as" does not throw.
             MainPage = Application.Current.MainPage as MainPage;
         }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+
+            // The reminders changed on this page are saved with the competition.
+            PetanqueCalendriers.Models.Settings.Instance.SaveConcours(Concours);
+        }
     }
 }
