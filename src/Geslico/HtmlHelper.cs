@@ -29,11 +29,11 @@ namespace PetanqueCalendriers.Geslico
 
                 // use of Task.Factory.FromAsync to convert APM pattern to TAP instead (http://msdn.microsoft.com/en-us/library/hh873178.aspx)
                 // which is await compilable
-                var webResponse = await Task.Factory.FromAsync(webRequest.BeginGetResponse, webRequest.EndGetResponse, null);
+                using var webResponse = await Task.Factory.FromAsync(webRequest.BeginGetResponse, webRequest.EndGetResponse, null);
 
                 //answer contents
-                var webStream = webResponse.GetResponseStream();
-                var responseReader = new StreamReader(webStream);
+                using var webStream = webResponse.GetResponseStream();
+                using var responseReader = new StreamReader(webStream);
                 string response = await responseReader.ReadToEndAsync();
 
                 HtmlDocument doc = new HtmlDocument();

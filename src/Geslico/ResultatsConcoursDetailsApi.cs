@@ -127,13 +127,18 @@ namespace PetanqueCalendriers.Geslico
             }
 
             // Following rows belong to this level while their class contains the first player
-            // row's class; an empty class matches every row.
+            // row's class (an empty class matches every row) and up to the next level header.
             string currentClass = rowNode.GetAttributeValue("class", "");
             rowNode = rowNode.NextSibling.NextSibling;
-            while (rowNode != null && rowNode.GetAttributeValue("class", "").Contains(currentClass))
+            while (rowNode != null && rowNode.GetAttributeValue("class", "").Contains(currentClass)
+                && HtmlHelper.FindSubElementsWithAttribute(rowNode, "td", "class", "text-center").Count == 0)
             {
-                // Unlike the first row, a failed parse here adds a null player to the list.
-                niveauResultat.Joueurs.Add(GetJoueurFromNode(rowNode));
+                // As for the first row, a failed parse adds no player.
+                j = GetJoueurFromNode(rowNode);
+                if (j != null)
+                {
+                    niveauResultat.Joueurs.Add(j);
+                }
                 rowNode = rowNode.NextSibling.NextSibling;
             }
         }

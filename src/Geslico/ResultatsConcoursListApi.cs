@@ -196,9 +196,9 @@ namespace PetanqueCalendriers.Geslico
                     // Climbs and steps back a fixed number of nodes to the club cell, tied to the
                     // page layout.
                     string clubTxt = buttonResultatsNode.ParentNode.ParentNode.PreviousSibling.ParentNode.PreviousSibling.PreviousSibling.PreviousSibling.PreviousSibling.InnerText.Trim();
-                    int ind = clubTxt.IndexOf(' ');
+                    int ind = Math.Max(clubTxt.IndexOf(' '), 0);
                     // Drops the first word of the cell; the kept text starts with the space. Text
-                    // with no space makes IndexOf -1 and Substring throws.
+                    // with no space is kept whole.
                     string club = clubTxt.Substring(ind, clubTxt.Length - ind);
 
                     ConcoursResultat concoursResultat = new ConcoursResultat(href);
@@ -218,8 +218,8 @@ namespace PetanqueCalendriers.Geslico
         /// </summary>
         public static async Task<string> GetHtmlResult(string url, bool results)
         {
-            var client = new HttpClient();
-            var response = await client.GetAsync(url);
+            using var client = new HttpClient();
+            using var response = await client.GetAsync(url);
 
             response.EnsureSuccessStatusCode();
             string responseBody = await response.Content.ReadAsStringAsync();

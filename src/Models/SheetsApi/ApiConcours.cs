@@ -15,10 +15,10 @@ namespace PetanqueCalendriers.Models.SheetsApi
         public static async Task<List<ConcoursObject>> Get(string pays, string departement)
         {
             pays = await ApiPays.GetFolder(pays);
-            var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"{ApiKey.ApiBase}/prod/calendriers.private/{pays}%2F{departement}.json");
+            using var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"{ApiKey.ApiBase}/prod/calendriers.private/{pays}%2F{departement}.json");
             requestMessage.Headers.Add("x-api-key", ApiKey.GetApiKey());
-            var client = new HttpClient();
-            var response = await client.SendAsync(requestMessage);
+            using var client = new HttpClient();
+            using var response = await client.SendAsync(requestMessage);
             var output = await response.Content.ReadAsStringAsync();
             output = output.Replace("\r", "");
             output = output.Replace("\n", "");

@@ -18,11 +18,11 @@ namespace PetanqueCalendriers.Models.SheetsApi
             pays = await ApiPays.GetFolder(pays);
             var endPath = $"{pays}%2FJoueurs%2F{departement}.json";
 
-			var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"{ApiKey.ApiBase}/prod/calendriers.private/{endPath}");
+			using var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"{ApiKey.ApiBase}/prod/calendriers.private/{endPath}");
             string key = ApiKey.GetApiKey();
             requestMessage.Headers.Add("x-api-key", key);
-            var client = new HttpClient();
-            var response = await client.SendAsync(requestMessage);
+            using var client = new HttpClient();
+            using var response = await client.SendAsync(requestMessage);
             var output = await response.Content.ReadAsStringAsync();
             output = output.Replace("\r", "");
             output = output.Replace("\n", "");

@@ -29,10 +29,10 @@ namespace PetanqueCalendriers.Models.SheetsApi
             var messageObjects = new List<MessageObject>();
             try
             {
-                var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"{ApiKey.ApiBase}/prod/comments/{key}");
+                using var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"{ApiKey.ApiBase}/prod/comments/{key}");
                 requestMessage.Headers.Add("x-api-key", ApiKey.GetApiKey());
-                var client = new HttpClient();
-                var response = await client.SendAsync(requestMessage);
+                using var client = new HttpClient();
+                using var response = await client.SendAsync(requestMessage);
                 var output = await response.Content.ReadAsStringAsync();
                 output = output.Replace("\r", "");
                 output = output.Replace("\n", "");
@@ -57,7 +57,7 @@ namespace PetanqueCalendriers.Models.SheetsApi
         {
             message = message.Replace("\"", "'");
 
-            var client = new HttpClient();
+            using var client = new HttpClient();
             client.DefaultRequestHeaders.Add("x-api-key", ApiKey.GetApiKey());
 
             var stringContent = new StringContent(
@@ -69,7 +69,7 @@ namespace PetanqueCalendriers.Models.SheetsApi
                     {"date", date.ToString() },
                     {"pageId", key }
                 }), Encoding.UTF8, "application/json");
-            var response = await client.PostAsync(_requestUri, stringContent);
+            using var response = await client.PostAsync(_requestUri, stringContent);
             var output = await response.Content.ReadAsStringAsync();
 
             if (response.StatusCode != HttpStatusCode.OK)

@@ -19,10 +19,10 @@ namespace PetanqueCalendriers.Models.SheetsApi
         {
             if (_pays == null)
             {
-                var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"{ApiKey.ApiBase}/prod/calendriers.private/pays.json");
+                using var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"{ApiKey.ApiBase}/prod/calendriers.private/pays.json");
                 requestMessage.Headers.Add("x-api-key", ApiKey.GetApiKey());
-                var client = new HttpClient();
-                var response = await client.SendAsync(requestMessage);
+                using var client = new HttpClient();
+                using var response = await client.SendAsync(requestMessage);
                 var output = await response.Content.ReadAsStringAsync();
                 output = output.Replace("\r", "");
                 output = output.Replace("\n", "");
