@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using PetanqueCalendriers.Models;
 using System;
+using System.Globalization;
 using System.Runtime.CompilerServices;
 
 namespace PetanqueCalendriers
@@ -160,10 +161,9 @@ namespace PetanqueCalendriers
             {
                 try
                 {
-                    // Dots become commas before Convert.ToDecimal, which uses the current culture,
-                    // so "123.75" gives 123 under a comma-decimal culture; null or unparsable text
-                    // gives 0.
-                    return (int)Math.Floor(Convert.ToDecimal(NbPoints.Replace(".", ",")));
+                    // Commas become dots and the invariant culture reads them, so "123.75" and
+                    // "123,75" give 123 under any culture; null or unparsable text gives 0.
+                    return (int)Math.Floor(Convert.ToDecimal(NbPoints.Replace(",", "."), CultureInfo.InvariantCulture));
                 }
                 catch
                 {

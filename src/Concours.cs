@@ -16,6 +16,7 @@ namespace PetanqueCalendriers
     {
         private bool _interesse;
         private bool _participe;
+        private static readonly Random _random = new Random();
 
         public Concours()
         {
@@ -51,8 +52,9 @@ namespace PetanqueCalendriers
             this.Subject = GetSubject();
 
             // Temporary id; it is replaced by the stored IntId when saved data exists, so a saved
-            // competition keeps the same id.
-            this.IntId = new Random().Next(int.MaxValue);
+            // competition keeps the same id. One shared Random, so competitions built in a quick
+            // loop do not share a time seed and an id.
+            this.IntId = _random.Next(int.MaxValue);
 
             // Default reminders are built before stored data is read, so a competition with no
             // saved entry still has its five disabled reminders.
@@ -679,7 +681,7 @@ namespace PetanqueCalendriers
                             lesDepartementsFrancais = "17-44-49-79";
                             break;
                         case "86":
-                            lesDepartementsFrancais = "16-27-36-49-79-87";
+                            lesDepartementsFrancais = "16-36-37-49-79-87";
                             break;
                         case "87":
                             lesDepartementsFrancais = "16-19-23-24-36-86";

@@ -33,9 +33,15 @@ namespace PetanqueCalendriers.ConcoursLoader
                 _isLoading = true;
                 _departementsAvecLimitrophes = Settings.Instance.DepartmentsListAsOneString;
                 _pays = Settings.Instance.Pays;
-                _lastCalendarEvents = await GetCalendarEventCollection(Settings.Instance.SelectedDepartmentsList, setTitle, false);
-                // If loading throws, the flag stays set and later calls wait forever.
-                _isLoading = false;
+                try
+                {
+                    _lastCalendarEvents = await GetCalendarEventCollection(Settings.Instance.SelectedDepartmentsList, setTitle, false);
+                }
+                finally
+                {
+                    // Cleared when loading throws too, or later calls would wait forever.
+                    _isLoading = false;
+                }
             }
             return _lastCalendarEvents;
         }

@@ -239,14 +239,15 @@ namespace PetanqueCalendriers.Models
             get => _pays;
             set
             {
-                // Changing country clears the authorised departments and the main department and
-                // rebuilds from nothing, so selections never carry across countries.
+                // Changing country clears the authorised departments, the main department and the
+                // typed list and rebuilds from nothing, so selections never carry across countries.
                 if (_pays != value)
                 {
                     _pays = value;
                     TextesDepartements.Pays = value;
                     AutorizedDepartments = null;
                     _mainDepartment = null;
+                    _customDepartments = null;
                     InitSettings(null, _withLimitrophes, _customDepartmentsMode, null);
                     SaveSettings();
                 }

@@ -41,10 +41,13 @@ namespace PetanqueCalendriers.Views
 
             AnalyticsHelper.SendEventAnalytics("Affichage_ForumPage");
 
-            Title = "Chargement en cours...";
-
+            // Once connected the constructor loads the messages, so only the sign-in shows the
+            // loading title, which LoadViewModel sets back.
             if(!MainPage.MainViewModel.SocialLoginViewModel.IsConnected)
+            {
+                Title = "Chargement en cours...";
                 await MainPage.MainViewModel.SocialLoginViewModel.Login(LoadViewModel);
+            }
         }
 
         public ForumViewModel ForumViewModel { get; set; }
@@ -80,7 +83,7 @@ namespace PetanqueCalendriers.Views
             if (ForumViewModel == null)
                 return;
 
-            raffraichirButton.Text = "Chargement en cours...";
+            raffraichir.Text = "Chargement en cours...";
             // Only the message count is compared, so new messages are reported only when the count
             // changes.
             var messageCount = ForumViewModel.Messages.Count;

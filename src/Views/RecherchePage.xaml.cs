@@ -72,13 +72,13 @@ namespace PetanqueCalendriers.Views
                     ListView.ItemsSource = _allEvents
                         .Where(e => e.StartTime > DateTime.Now.AddDays(-1))
                         .OrderBy(e => e.StartTime);
+
+                    InitTitle();
                 }
                 else
                 {
                     Title = "Erreur chargement calendrier";
                 }
-
-                InitTitle();
             }
             catch (Exception ex)
             {

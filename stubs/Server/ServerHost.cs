@@ -158,6 +158,11 @@ namespace PetanqueServer
             }
             if (post && path == "/oauth2/token")
             {
+                // The app's sign-in client is public: a request carrying a client secret is refused.
+                if (request.Headers["Authorization"] != null)
+                {
+                    return Reponse.Json(400, "{\"error\":\"invalid_client\"}");
+                }
                 ParseQuery(LireCorps(request)).TryGetValue("code", out string code);
                 string jeton = _connexion.Jeton(code);
                 return jeton == null ? Reponse.Json(400, "{\"error\":\"invalid_grant\"}") : Reponse.Json(200, jeton);

@@ -17,13 +17,14 @@ namespace PetanqueCalendriers.Tests
     {
         /// <summary>
         /// First launch: Maroc gives ligues and no expert mode; neighbours of 13; expert mode alerts when
-        /// empty, keeps known typed codes; "Joueurs" shows an ad, the calendar right after none.
+        /// empty, keeps known typed codes; "Joueurs" shows an ad, the calendar right after none. Back
+        /// in Réglages, Maroc leaves the typed list behind.
         /// </summary>
         [Fact]
         public void Reglages_PaysVoisinsExpert_PuisJoueurs()
         {
             var output = PhoneRun.Run(PhoneRun.Properties(), "pick 1 Maroc", "pick 1 France - Pétanque", "pick 3 13", "toggle 4",
-                "toggle 2", "tap 4", "ok", "type 3 4-13-99-83x", "tap 5", "menu", "tap 1");
+                "toggle 2", "tap 4", "ok", "type 3 4-13-99-83x", "tap 5", "menu", "tap 1", "menu", "tap 2", "pick 1 Maroc");
             var screens = output.Split("\n> ");
             Assert.Contains("Ligue :\n[2] choix «Atlas Saïs» {Atlas Saïs | Chaouia | Oriental}", screens[1]);
             Assert.DoesNotContain("Mode expert", screens[1]);
@@ -34,6 +35,7 @@ namespace PetanqueCalendriers.Tests
             Assert.Contains("[3] saisie «4-13-99-83»\nDépartements selectionnés :\n04-13-83\n", screens[8]);
             Assert.Contains("ad: interstitiel YOUR-ANDROID-AD-UNIT-ID\n", screens[9]);
             Assert.Contains("===== 14 DÉCEMBRE 2026 =====", screens[11]);
+            Assert.Contains("Ligues selectionnées :\nAtlas Saïs-Oriental-", screens[14]);
             Assert.Single(Regex.Matches(output, "ad: interstitiel"));
         }
 

@@ -49,6 +49,15 @@ namespace PetanqueCalendriers.Tests
             Assert.Contains("[5] ligne: Boule des Arènes (30) | National des Arènes - Doublette | 09:00", s[8]);
         }
 
+        /// <summary>With the server out of reach the calendar says so, and the search then says so too instead of waiting for ever.</summary>
+        [Fact]
+        public void Recherche_ApresEchecDuCalendrier()
+        {
+            var s = PhoneRun.RunOn(PhoneRun.NoServer(), PhoneRun.Departement13(), "ok", "ok", "menu", "tap 4").Split("\n> ");
+            Assert.Contains("Erreur sur le chargement du calendrier, vérifiez votre connexion.", s[0] + s[1]);
+            Assert.Contains("===== Erreur chargement calendrier =====", s[4]);
+        }
+
         /// <summary>Competitions to come by day; the text filters by subject (any case) and by contacts; a row opens.</summary>
         [Fact]
         public void Recherche_AVenirFiltreEtOuvre()

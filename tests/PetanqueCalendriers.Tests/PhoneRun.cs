@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using Newtonsoft.Json;
 
@@ -57,7 +59,20 @@ namespace PetanqueCalendriers.Tests
 
         public static string RunAsReadme(string propertiesFile, params string[] commands) => Start(propertiesFile, true, commands);
 
-        static string Start(string propertiesFile, bool asReadme, string[] commands)
+        /// <summary>As Run, with the app pointed at the given server instead of its own replacement.</summary>
+        public static string RunOn(string server, string propertiesFile, params string[] commands) => Start(propertiesFile, false, commands, server);
+
+        /// <summary>An address on this machine where no server listens: every call to it is refused.</summary>
+        public static string NoServer()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return "http://127.0.0.1:" + port;
+        }
+
+        static string Start(string propertiesFile, bool asReadme, string[] commands, string server = null)
         {
             var config = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
             var phoneDll = Path.Combine(RepoRoot, "stubs", "Phone", "bin", config, "net10.0", "Phone.dll");
@@ -83,6 +98,8 @@ namespace PetanqueCalendriers.Tests
             info.ArgumentList.Add(propertiesFile);
             // The phone starts its own server replacement when this is unset.
             info.Environment.Remove("PETANQUE_SERVER");
+            if (server != null)
+                info.Environment["PETANQUE_SERVER"] = server;
             // The phone's clock starts on 14 December 2026 (libfaketime), the day the tests read
             // the data from: some competitions past, with results, some to come.
             info.Environment["LD_PRELOAD"] = FakeTime;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using PetanqueCalendriers;
 using PetanqueCalendriers.Geslico;
 using PetanqueCalendriers.ViewModels;
@@ -72,10 +73,29 @@ namespace PetanqueCalendriers.Tests
         public void Limitrophes_FranceAndMaroc()
         {
             Assert.Equal(new List<string> { "13", "30", "83", "84" }, Concours.GetDepartementAvecLimitrophes("France - Pétanque", "13"));
+            Assert.Equal(new List<string> { "86", "16", "36", "37", "49", "79", "87" }, Concours.GetDepartementAvecLimitrophes("France - Pétanque", "86"));
             Assert.Equal(9, Concours.GetDepartementAvecLimitrophes("Maroc", "Oriental").Count);
             Assert.Equal("Oriental", Concours.GetDepartementAvecLimitrophes("Maroc", "Oriental")[0]);
             // An unknown code comes back alone.
             Assert.Equal(new List<string> { "Nationaux" }, Concours.GetDepartementAvecLimitrophes("France - Pétanque", "Nationaux"));
+        }
+
+        /// <summary>A club's points read the same whatever the phone's decimal separator.</summary>
+        [Fact]
+        public void ClubPoints_MemeValeurSousToutesLesCultures()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                Assert.Equal(123, new Club { NbPoints = "123.75" }.NbPointsNumber);
+                CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+                Assert.Equal(123, new Club { NbPoints = "123.75" }.NbPointsNumber);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using PetanqueCalendriers.Models;
+using PetanqueCalendriers.ViewModels.SocialLogin;
 using PetanqueServer;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -57,6 +58,29 @@ namespace PetanqueCalendriers.Tests
                 Environment.SetEnvironmentVariable("PETANQUE_SERVER", null);
                 // Settings read no Properties here: the next app in this process starts afresh.
                 typeof(Settings).GetField("_singleton", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            }
+        }
+
+        /// <summary>A sign-in whose login page could not be reached opens it again at the next try, and signs in.</summary>
+        [Fact]
+        public async Task Connexion_ApresEchecRouvreLaPage()
+        {
+            var login = new SocialLoginViewModel();
+            Environment.SetEnvironmentVariable("PETANQUE_SERVER", PhoneRun.NoServer());
+            try
+            {
+                await login.Login(null);
+                Assert.False(login.IsConnected);
+
+                using var server = new ServerHost(Path.Combine(PhoneRun.RepoRoot, "stubs", "Server", "data"));
+                Environment.SetEnvironmentVariable("PETANQUE_SERVER", server.BaseAddress);
+                await login.Login(null);
+                Assert.True(login.IsConnected);
+                Assert.Equal("camille.roux", login.CurrentUser.UserName);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PETANQUE_SERVER", null);
             }
         }
     }

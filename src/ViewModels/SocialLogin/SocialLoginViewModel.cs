@@ -124,7 +124,8 @@ namespace PetanqueCalendriers.ViewModels.SocialLogin
 
         /// <summary>
         /// Exchanges the code at the token endpoint; the redirect URI must match the one used for
-        /// the login page. The raw response body is returned even on an error status.
+        /// the login page. The raw response body is returned even on an error status. The app is a
+        /// public client: it names itself by client_id and ships no client secret.
         /// </summary>
         static async Task<string> GetUserPoolToken(string authorizationCode)
         {
@@ -135,19 +136,13 @@ namespace PetanqueCalendriers.ViewModels.SocialLogin
             value.Add(new KeyValuePair<string, string>("client_id", _clientId));
             value.Add(new KeyValuePair<string, string>("redirect_uri", "petanquecalendriers://"));
 
-            HttpClient client = new HttpClient();
-            var requestMessage = new HttpRequestMessage(HttpMethod.Post, cognitoIDPEndpoint)
+            using HttpClient client = new HttpClient();
+            using var requestMessage = new HttpRequestMessage(HttpMethod.Post, cognitoIDPEndpoint)
             {
                 Content = new FormUrlEncodedContent(value)
             };
 
-            requestMessage.Headers.Authorization = new AuthenticationHeaderValue(
-                "Basic",
-                Convert.ToBase64String(
-                    ASCIIEncoding.ASCII.GetBytes(
-                       $"{_clientId}:YOUR_CLIENT_SECRET")));
-
-            var responseMessage = await client.SendAsync(requestMessage);
+            using var responseMessage = await client.SendAsync(requestMessage);
 
             var jsonContent = await responseMessage.Content.ReadAsStringAsync();
 
@@ -172,14 +167,21 @@ namespace PetanqueCalendriers.ViewModels.SocialLogin
                 var authUrl = new Uri(url);
                 var callbackUrl = new Uri("petanquecalendriers://");
 
-                result = await WebAuthenticator.AuthenticateAsync(authUrl, callbackUrl);
+                try
+                {
+                    result = await WebAuthenticator.AuthenticateAsync(authUrl, callbackUrl);
 
-                // A null result yields a null code; a missing code key throws.
-                var authorizationCode = result?.Properties["code"];
+                    // A null result yields a null code; a missing code key throws.
+                    var authorizationCode = result?.Properties["code"];
 
-                _isAuthorizingCode = false;
-
-                _authorizationCode = authorizationCode;
+                    _authorizationCode = authorizationCode;
+                }
+                finally
+                {
+                    // Cleared when the login page fails or is cancelled too, so the next login
+                    // opens it again.
+                    _isAuthorizingCode = false;
+                }
             }
             return _authorizationCode;
         }
