@@ -25,9 +25,9 @@ namespace PetanqueCalendriers.Geslico
             // parentheses, e.g. "Club (13)" gives "13"; without them Substring throws.
             if (departement == "Nat.")
             {
-                int indFin = club.IndexOf('(');
-                int indDeb = club.IndexOf(')');
-                departement = club.Substring(indFin + 1, indDeb - indFin - 1);
+                int indDeb = club.IndexOf('(');
+                int indFin = club.IndexOf(')');
+                departement = club.Substring(indDeb + 1, indFin - indDeb - 1);
             }
             List<ConcoursResultat> concoursResultatList = new List<ConcoursResultat>();
             try
@@ -228,8 +228,8 @@ namespace PetanqueCalendriers.Geslico
             responseBody = responseBody.Replace("\\u003C", "<").Replace("\\u003E", ">").Replace("\\u0022", "\'").Replace("\\n", "").Replace("  ", " ").Replace("\\/", "/");
             if (results)
             {
-                var deserializedProduct = JsonConvert.DeserializeObject<Dictionary<string, string>>(responseBody);
-                responseBody = deserializedProduct["html"];
+                var deserializedResponse = JsonConvert.DeserializeObject<Dictionary<string, string>>(responseBody);
+                responseBody = deserializedResponse["html"];
             }
             return responseBody;
         }

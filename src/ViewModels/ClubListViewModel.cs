@@ -53,23 +53,23 @@ namespace PetanqueCalendriers.ViewModels
         /// Equal points share the position of the previous club, and the next distinct value skips
         /// ahead, e.g. 10, 8, 8, 5 gives 1, 2, 2, 4. First() throws on an empty list.
         /// </summary>
-        private static void CalculateRank(List<Club> allJoueurs)
+        private static void CalculateRank(List<Club> allClubs)
         {
             int rank = 1;
-            Club prevClub = allJoueurs.First<Club>();
+            Club prevClub = allClubs.First<Club>();
             prevClub.ClassementNational = "1";
-            foreach (Club j in allJoueurs)
+            foreach (Club club in allClubs)
             {
-                if (j.NbPointsNumber == prevClub.NbPointsNumber)
+                if (club.NbPointsNumber == prevClub.NbPointsNumber)
                 {
-                    j.ClassementNational = prevClub.ClassementNational;
+                    club.ClassementNational = prevClub.ClassementNational;
                 }
                 else
                 {
-                    j.ClassementNational = rank.ToString();
+                    club.ClassementNational = rank.ToString();
                 }
                 rank++;
-                prevClub = j;
+                prevClub = club;
             }
         }
     }

@@ -106,34 +106,33 @@ namespace PetanqueCalendriers.Views
                );
         }
 
-        private static bool CorrespondRecherche(string searchText, Club ev)
+        private static bool CorrespondRecherche(string searchText, Club club)
         {
-            var club = ev;
-            bool adresseteMaison = false;
-            bool adresseteClub = false;
-            bool retour = false;
+            bool adresseTerrain = false;
+            bool adresseClub = false;
+            bool departement = false;
             // Only the name ignores accents, and only è, é and ê: "Societe" matches "Société",
             // while the addresses and département need the exact accents.
-            var condition = ev.ClubNom.ToUpper().Contains(searchText.ToUpper()) ||
-                ev.ClubNom.Replace("è", "e").Replace("é", "e").Replace("ê", "e").ToUpper().Contains(searchText.Replace("è", "e").Replace("é", "e").Replace("ê", "e").ToUpper());
+            var condition = club.ClubNom.ToUpper().Contains(searchText.ToUpper()) ||
+                club.ClubNom.Replace("è", "e").Replace("é", "e").Replace("ê", "e").ToUpper().Contains(searchText.Replace("è", "e").Replace("é", "e").Replace("ê", "e").ToUpper());
 
 
             // These three fields are checked for null before searching; ClubNom is not, so a club
             // with a null name would throw here.
             if (club.AdresseClub != null)
             {
-                adresseteClub = club.AdresseClub.ToUpper().Contains(searchText.ToUpper());
+                adresseClub = club.AdresseClub.ToUpper().Contains(searchText.ToUpper());
             }
             if (club.AdresseTerrain != null)
             {
-                adresseteMaison = club.AdresseTerrain.ToUpper().Contains(searchText.ToUpper());
+                adresseTerrain = club.AdresseTerrain.ToUpper().Contains(searchText.ToUpper());
             }
             if (club.Departement != null)
             {
-                retour = club.Departement.ToUpper().Contains(searchText.ToUpper());
+                departement = club.Departement.ToUpper().Contains(searchText.ToUpper());
             }
 
-             condition = condition || adresseteMaison || adresseteClub || retour;
+             condition = condition || adresseTerrain || adresseClub || departement;
 
             return condition;
         }

@@ -153,8 +153,8 @@ namespace PetanqueCalendriers.Views
         private async void Button_Resultats_Clicked(object sender, EventArgs e)
         {
             // The department, start time and club identify the event for the results lookup.
-            var offline = await ResultatsConcoursListApi.Get(Concours.Departement, Concours.StartTime, Concours.Club);
-            await Navigation.PushAsync(new ResultatsPage(Concours, offline));
+            var resultats = await ResultatsConcoursListApi.Get(Concours.Departement, Concours.StartTime, Concours.Club);
+            await Navigation.PushAsync(new ResultatsPage(Concours, resultats));
         }
 
         private async void Button_Badge_Clicked(object sender, EventArgs e)

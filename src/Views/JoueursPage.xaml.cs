@@ -315,8 +315,8 @@ namespace PetanqueCalendriers.Views
         private void ListView_ItemTapped(object sender, Syncfusion.ListView.XForms.ItemTappedEventArgs e)
         {
             // A tap on anything that is not a Joueur passes null to the detail page.
-            var jouer = e.ItemData as Models.Joueur;
-            Navigation.PushAsync(new JoueurPage(jouer));
+            var joueur = e.ItemData as Models.Joueur;
+            Navigation.PushAsync(new JoueurPage(joueur));
         }
     }
 }

@@ -138,8 +138,8 @@ namespace PetanqueCalendriers.Views
                         MenuPages.Add(id, new NavigationPage(ReglementPage));
                         break;
                     case 11:
-                        var removeAdsXamlPagePage = new RemoveAdsXamlPage();
-                        MenuPages.Add(id, new NavigationPage(removeAdsXamlPagePage));
+                        var removeAdsXamlPage = new RemoveAdsXamlPage();
+                        MenuPages.Add(id, new NavigationPage(removeAdsXamlPage));
                         break;
                     case 12:
                         var contactsXaml = new ContactsXamlPage();

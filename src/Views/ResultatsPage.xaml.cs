@@ -80,7 +80,7 @@ namespace PetanqueCalendriers.Views
 
         private static bool CorrespondRecherche(string searchText, CalendarInlineEvent ev)
         {
-            var departementCorrespond = false;
+            var contactsCorrespond = false;
             var detailsCorrespond = false;
             var localisationCorrespond = false;
            
@@ -99,7 +99,7 @@ namespace PetanqueCalendriers.Views
 
             if (c.Contacts != null)
             {
-                departementCorrespond = c.Contacts.ToUpper().Contains(searchText.ToUpper());
+                contactsCorrespond = c.Contacts.ToUpper().Contains(searchText.ToUpper());
             }
 
             if (c.Adresse != null)
@@ -107,7 +107,7 @@ namespace PetanqueCalendriers.Views
                 localisationCorrespond = c.Adresse.ToUpper().Contains(searchText.ToUpper());
             }
            
-            return libelleCorrespond || detailsCorrespond || departementCorrespond || localisationCorrespond;
+            return libelleCorrespond || detailsCorrespond || contactsCorrespond || localisationCorrespond;
         }
     }
 }

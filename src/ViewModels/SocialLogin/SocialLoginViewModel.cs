@@ -115,9 +115,9 @@ namespace PetanqueCalendriers.ViewModels.SocialLogin
         {
             var oJson = JsonConvert.DeserializeObject<Dictionary<string, string>>(result);
 
-            JwtSecurityToken handler = new JwtSecurityToken(oJson["id_token"]);
+            JwtSecurityToken token = new JwtSecurityToken(oJson["id_token"]);
 
-            return handler.Payload;
+            return token.Payload;
         }
 
         /// <summary>
