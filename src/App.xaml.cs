@@ -171,9 +171,8 @@ namespace PetanqueCalendriers
                     await MainPage.DisplayAlert("Erreur de chargement", "Erreur au lancement : " + ex.Message, "OK");
                 }
             }
-            catch(Exception ex)
+            catch(Exception)
             {
-                var x = ex.Message;
             }
         }
         protected override void OnStart()
@@ -216,7 +215,6 @@ namespace PetanqueCalendriers
                 var prov = DependencyService.Get<IAdmobInterstitial>();
                 if (!IsIOS)
                 {
-                    var nowStr = DateTime.Now.Second.ToString();
                     if (ok || force)
                     {
                         try
@@ -235,7 +233,6 @@ namespace PetanqueCalendriers
                 }
                 else
                 {
-                    var nowStr = DateTime.Now.Second.ToString();
                     try
                     {
                         prov.Show("YOUR-IOS-AD-UNIT-ID");

@@ -31,24 +31,18 @@ namespace PetanqueCalendriers.Geslico
                 // so order on the page decides each field.
                 List<HtmlNode> htmlNodesDetails = GetTableDetailHtmlNode(html);
 
-                string res = GetValuetAt(htmlNodesDetails, 0);
-                concoursResultat.NombreEquipes = res;
+                concoursResultat.NombreEquipes = GetValueAt(htmlNodesDetails, 0);
 
-                res = GetValuetAt(htmlNodesDetails, 1);
-                concoursResultat.ClubDetails = res;
+                concoursResultat.ClubDetails = GetValueAt(htmlNodesDetails, 1);
 
                 // Position 2 is skipped; positions 0, 1, 3 to 6 map to the fields below.
-                res = GetValuetAt(htmlNodesDetails, 3);
-                concoursResultat.Nature = res;
+                concoursResultat.Nature = GetValueAt(htmlNodesDetails, 3);
 
-                res = GetValuetAt(htmlNodesDetails, 4);
-                concoursResultat.Niveau = res;
+                concoursResultat.Niveau = GetValueAt(htmlNodesDetails, 4);
 
-                res = GetValuetAt(htmlNodesDetails, 5);
-                concoursResultat.Catégorie = res;
+                concoursResultat.Catégorie = GetValueAt(htmlNodesDetails, 5);
 
-                res = GetValuetAt(htmlNodesDetails, 6);
-                concoursResultat.GrilleDePoints = res;
+                concoursResultat.GrilleDePoints = GetValueAt(htmlNodesDetails, 6);
 
             }
             catch (Exception ex)
@@ -69,7 +63,7 @@ namespace PetanqueCalendriers.Geslico
         /// Returns "?" when the list is null, too short or reading fails, so missing details show
         /// as "?" rather than throwing.
         /// </summary>
-        private static string GetValuetAt(List<HtmlNode> htmlNodesDetails, int level)
+        private static string GetValueAt(List<HtmlNode> htmlNodesDetails, int level)
         {
             try
             {

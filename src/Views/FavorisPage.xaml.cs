@@ -38,8 +38,6 @@ namespace PetanqueCalendriers.Views
             {
                 AnalyticsHelper.SendEventAnalytics("Affichage_FavorisPage");
                 Title = "Chargement en cours...";
-
-                Title = "Chargement en cours...";
                 _departementsAvecLimitrophes = Settings.Instance.DepartmentsListAsOneString;
                 _pays = Settings.Instance.Pays;
                 _allEvents = CalendarEventLoader.GetCalendarEventCollectionFromConcours(Settings.Instance.GetMesConcoursAsList());

@@ -82,9 +82,8 @@ namespace PetanqueCalendriers.Views
                     Calendar.SelectedDate = new DateTime(dateTime.Year, 1, 1);
                     Calendar.SelectedDate = oldDateTime;
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    e.Message.ToString();
                 }
             }
         }
@@ -236,7 +235,7 @@ namespace PetanqueCalendriers.Views
 
             // Example: 3 and 2024 give the upper-cased long French name of month 3 followed by "
             // 2024".
-            _currentMonthAndYear = MonthToFrenchCourtConverter.GetLongFrenchMonth(month).ToString().ToUpper() +
+            _currentMonthAndYear = MonthToFrenchCourtConverter.GetLongFrenchMonth(month).ToUpper() +
                 " " + e.CurrentValue.Year.ToString();
 
             Title = (_mode == "nationaux" ? "Nationaux " : "") + _currentMonthAndYear;
@@ -282,7 +281,7 @@ namespace PetanqueCalendriers.Views
 
                 title += ((DateTime)Calendar.SelectedDate).Day.ToString() +
                            " " +
-                           MonthToFrenchCourtConverter.GetLongFrenchMonth(((DateTime)Calendar.SelectedDate).Month).ToString().ToUpper()
+                           MonthToFrenchCourtConverter.GetLongFrenchMonth(((DateTime)Calendar.SelectedDate).Month).ToUpper()
                             + " " + ((DateTime)Calendar.SelectedDate).Year.ToString();
             }
             else

@@ -72,9 +72,8 @@ namespace PetanqueCalendriers.ViewModels.SocialLogin
                     action?.Invoke();
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                _ = ex;
                 if (!_secondTime)
                 {
                     try
@@ -83,9 +82,8 @@ namespace PetanqueCalendriers.ViewModels.SocialLogin
                         await Login(action);
                         _secondTime = false;
                     }
-                    catch (Exception innerEx)
+                    catch (Exception)
                     {
-                        _ = innerEx;
                         IsConnected = false;
                     }
                 }
