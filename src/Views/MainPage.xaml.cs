@@ -81,7 +81,7 @@ namespace PetanqueCalendriers.Views
 
                 // The returned task is not awaited. Errors raised inside NavigateFromMenu stay in
                 // that task and never reach the catch below.
-                NavigateFromMenu(0);
+                NavigateFromMenu((int)MenuItemType.MonCalendrier);
             }
             catch (System.Exception ex)
             {
@@ -98,75 +98,75 @@ namespace PetanqueCalendriers.Views
             {
                 switch (id)
                 {
-                    case 0:
+                    case (int)MenuItemType.MonCalendrier:
                         MenuPages.Add(id, new NavigationPage(MonCalendrierPage));
                         break;
-                    case 1:
+                    case (int)MenuItemType.Nationaux:
                         // CalendrierDesNationaux is only created when the country is France, so id
                         // 1 must only be offered in that case.
                         MenuPages.Add(id, new NavigationPage(CalendrierDesNationaux));
                         break;
-                    case 2:
+                    case (int)MenuItemType.Recherche:
                         MenuPages.Add(id, new NavigationPage(RecherchePage));
                         break;
-                    case 3:
+                    case (int)MenuItemType.Favoris:
                         MenuPages.Add(id, new NavigationPage(FavorisPage));
                         break;
-                    case 4:
+                    case (int)MenuItemType.Clubs:
                         MenuPages.Add(id, new NavigationPage(ClubsPage));
                         break;
-                    case 5:
+                    case (int)MenuItemType.BonsPlans:
                         MenuPages.Add(id, new NavigationPage(BonsPlansPage));
                         break;
-                    case 6:
+                    case (int)MenuItemType.Parametres:
                         // Settings, About, ad removal and contacts pages are only built the first
                         // time they are chosen. The other pages are all built in the constructor.
                         var settingsPage = new SettingsPage(this);
                         settingsPage.InitSettingsPage();
                         MenuPages.Add(id, new NavigationPage(settingsPage));
                         break;
-                    case 7:
+                    case (int)MenuItemType.About:
                         MenuPages.Add(id, new NavigationPage(new AboutPage()));
                         break;
-                    case 8:
+                    case (int)MenuItemType.ClassementClubs:
                         MenuPages.Add(id, new NavigationPage(ClassementClubsPage));
                         break;
-                    case 9:
+                    case (int)MenuItemType.Joueurs:
                         MenuPages.Add(id, new NavigationPage(JoueursPage));
                         break;
-                    case 10:
+                    case (int)MenuItemType.Reglement:
                         MenuPages.Add(id, new NavigationPage(ReglementPage));
                         break;
-                    case 11:
+                    case (int)MenuItemType.SupprimerPubs:
                         var removeAdsXamlPage = new RemoveAdsXamlPage();
                         MenuPages.Add(id, new NavigationPage(removeAdsXamlPage));
                         break;
-                    case 12:
+                    case (int)MenuItemType.Contacts:
                         var contactsXaml = new ContactsXamlPage();
                         MenuPages.Add(id, new NavigationPage(contactsXaml));
                         break;
-                    case 13:
+                    case (int)MenuItemType.TopSH:
                         MenuPages.Add(id, new NavigationPage(TopJoueursSH));
                         break;
-                    case 14:
+                    case (int)MenuItemType.TopSF:
                         MenuPages.Add(id, new NavigationPage(TopJoueursSF));
                         break;
-                    case 15:
+                    case (int)MenuItemType.TopVH:
                         MenuPages.Add(id, new NavigationPage(TopJoueursVH));
                         break;
-                    case 16:
+                    case (int)MenuItemType.TopVF:
                         MenuPages.Add(id, new NavigationPage(TopJoueursVF));
                         break;
-                    case 17:
+                    case (int)MenuItemType.TopPromo:
                         MenuPages.Add(id, new NavigationPage(TopJoueursPromo));
                         break;
-                    case 18:
+                    case (int)MenuItemType.TopNC:
                         MenuPages.Add(id, new NavigationPage(TopJoueursNC));
                         break;
-                    case 21:
+                    case (int)MenuItemType.Boutique:
                         MenuPages.Add(id, new NavigationPage(BoutiquePage));
                         break;
-                    case 22:
+                    case (int)MenuItemType.Calculette:
                         MenuPages.Add(id, new NavigationPage(CalculettePage));
                         break;
                 }
