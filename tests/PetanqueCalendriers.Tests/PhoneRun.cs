@@ -105,6 +105,10 @@ namespace PetanqueCalendriers.Tests
             info.Environment["LD_PRELOAD"] = FakeTime;
             info.Environment["FAKETIME"] = "@2026-12-14 10:00:00";
             info.Environment["FAKETIME_DONT_FAKE_MONOTONIC"] = "1";
+            // Under `dotnet run` only the phone (its apphost) gets that clock: MSBuild's node
+            // start-up under it fails now and then.
+            if (asReadme)
+                info.Environment["FAKETIME_ONLY_CMDS"] = "Phone";
 
             using var process = Process.Start(info);
             var error = process.StandardError.ReadToEndAsync();
