@@ -97,15 +97,16 @@ namespace Phone
         }
 
         /// <summary>
-        /// Waits until the main loop has had nothing to do for 300 ms, no HTTP request is in
-        /// flight and no delay or timer ends within the next second; 20 s at most.
+        /// Waits until the main loop has had nothing to do for 300 ms, no HTTP request has been in
+        /// flight for 300 ms (the app reads the body after it ends) and no delay or timer ends within the
+        /// next second; 20 s at most.
         /// </summary>
         static void WaitIdle()
         {
             var watch = Stopwatch.StartNew();
             while (watch.ElapsedMilliseconds < 20000)
             {
-                if (Loop.QuietFor(300) && HttpWatch.InFlight == 0 && !DelaySoon())
+                if (Loop.QuietFor(300) && HttpWatch.QuietFor(300) && !DelaySoon())
                 {
                     return;
                 }
@@ -231,12 +232,14 @@ namespace Phone
         }
     }
 
-    /// <summary>Counts the app's HTTP requests in flight.</summary>
+    /// <summary>Counts the app's HTTP requests in flight and when the last one ended.</summary>
     sealed class HttpWatch : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
     {
         static int _inFlight;
+        static long _lastEnd;
 
-        public static int InFlight => Volatile.Read(ref _inFlight);
+        public static bool QuietFor(int milliseconds)
+            => Volatile.Read(ref _inFlight) == 0 && Environment.TickCount64 - Interlocked.Read(ref _lastEnd) >= milliseconds;
 
         public void OnNext(DiagnosticListener listener)
         {
@@ -250,6 +253,7 @@ namespace Phone
         {
             if (value.Key == "System.Net.Http.HttpRequestOut.Start" || value.Key == "System.Net.Http.HttpRequestOut.Stop")
             {
+                Interlocked.Exchange(ref _lastEnd, Environment.TickCount64);
                 Interlocked.Add(ref _inFlight, value.Key.EndsWith(".Start") ? 1 : -1);
             }
         }
